@@ -1,0 +1,34 @@
+using App.Game.Actions.Traps;
+using CalterelEngine;
+using UnityEngine;
+
+namespace App.Game.Actions.Concrete.Octopus
+{
+	public class BodyController: TrapController
+	{
+		public override void Idle()
+		{
+			base.Idle();
+			// Arms are searched under the body's parent, not under the body itself.
+			var ac = GetComponent<Transform>().parent;
+			foreach (var c in ac.GetComponentsInChildren<ArmController>())
+			{
+				c.Hide();
+			}
+		}
+
+		public override void OnMeshAnimatorFrame(MeshAnimator animator)
+		{
+			// At frame 116 of the current hit animation every arm appears; Idle hides them again.
+			if (Flow.Current != null && animator == Flow.Current.HitAnimator && animator.CurrentFrame == 116)
+			{
+				var ac = GetComponent<Transform>().parent;
+				foreach (var c in ac.GetComponentsInChildren<ArmController>())
+				{
+					c.Appear();
+				}
+			}
+			base.OnMeshAnimatorFrame(animator);
+		}
+	}
+}

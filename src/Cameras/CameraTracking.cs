@@ -1,0 +1,59 @@
+using SagoEngine;
+using System;
+using UnityEngine;
+
+namespace App.Game.Cameras {
+	/// <summary>
+	/// Runs in edit mode too, so the first frame of the clip is shown while the scene is edited.
+	/// </summary>
+	[RequireComponent (typeof(Animation))]
+	[ExecuteInEditMode ()]
+	public class CameraTracking : MonoBehaviour {
+		[NonSerialized]
+		private GameController m_GameController;
+
+		public GameController GameController {
+			get {
+				m_GameController = m_GameController ?? GetComponentInParent<GameController> ();
+				return m_GameController;
+			}
+		}
+
+		[SerializeField]
+		private float _time;
+
+		// Properties
+
+		public float Time {
+			get {
+				return _time;
+			}
+			set {
+				_time = value;
+			}
+		}
+
+		// MonoBehaviour
+
+		public void Awake () {
+			var animator = GetComponent<Animation> ();
+			if (animator == null) {
+				return;
+			}
+			var clip = animator.clip;
+			if (clip == null || clip.length == 0) {
+				return;
+			}
+			// Sampling time zero at full weight poses the object at the clip's start before any
+			// playback.
+			var state = animator [clip.name];
+			state.enabled = true;
+			state.weight = 1.0f;
+			state.normalizedTime = 0.0f;
+			animator.Sample ();
+		}
+
+		public void Update () {
+		}
+	}
+}
