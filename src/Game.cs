@@ -140,7 +140,7 @@ namespace App.Game {
 		/// <summary>
 		/// True when the animator's crop box overlaps the viewport from 0 to 1 in x and y.
 		/// </summary>
-		public static bool ScreenTest(Camera camera, SagoEngine.MeshAnimator animator)
+		public static bool ScreenTest(Camera camera, CalterelEngine.MeshAnimator animator)
 		{
 			if (animator != null) {
 				var cropMin = (Vector2)camera.WorldToViewportPoint (animator.Crop.min);

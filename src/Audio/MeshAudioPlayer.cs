@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using SagoEngine;
+using CalterelEngine;
 
 namespace App.Game.Audio
 {

@@ -1,4 +1,4 @@
-using SagoEngine;
+using CalterelEngine;
 using UnityEngine;
 
 namespace App.Game.Environment {

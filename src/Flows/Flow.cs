@@ -1,4 +1,4 @@
-using SagoEngine;
+using CalterelEngine;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using App.Game.Cameras;
 using App.Game.Players;
 using App.Game.Triggers;
-using SagoEngine;
+using CalterelEngine;
 using System.Collections;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
-using SagoTouch;
-using SagoEngine;
-using Dash.Game.Scenes;
+using CalterelTouch;
+using CalterelEngine;
 
 namespace App.Game.Players
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using SagoEngine;
+using CalterelEngine;
 
 using App.Game.Actions.Traps.Conditions;
 using App.Game.Flows;
@@ -252,7 +252,7 @@ namespace App.Game.Actions.Traps
 			}
 		}
 		
-		public bool OnTouchBegan(TouchTrigger trigger, SagoTouch.Touch touch)
+		public bool OnTouchBegan(TouchTrigger trigger, CalterelTouch.Touch touch)
 		{
 			// Touches are claimed only for the loaded next element while Idle and snapping is
 			// allowed, or for the current element while Done with the player still Trapped.
@@ -271,15 +271,15 @@ namespace App.Game.Actions.Traps
 			return false;
 		}
 		
-		public void OnTouchMoved(TouchTrigger trigger, SagoTouch.Touch touch)
+		public void OnTouchMoved(TouchTrigger trigger, CalterelTouch.Touch touch)
 		{
 		}
 
-		public void OnTouchEnded(TouchTrigger trigger, SagoTouch.Touch touch)
+		public void OnTouchEnded(TouchTrigger trigger, CalterelTouch.Touch touch)
 		{
 		}
 
-		public void OnTouchCancelled(TouchTrigger trigger, SagoTouch.Touch touch)
+		public void OnTouchCancelled(TouchTrigger trigger, CalterelTouch.Touch touch)
 		{
 		}
 

@@ -21,8 +21,8 @@ namespace App.Game.Actions.Traps.Conditions
         }
 
         Camera camera = trap.CameraController.GetComponent<Camera>();
-        SagoEngine.MeshAnimator[] animators = trap.GetComponentsInChildren<SagoEngine.MeshAnimator>(false);
-        foreach (SagoEngine.MeshAnimator animator in animators)
+        CalterelEngine.MeshAnimator[] animators = trap.GetComponentsInChildren<CalterelEngine.MeshAnimator>(false);
+        foreach (CalterelEngine.MeshAnimator animator in animators)
         {
           if (Game.ScreenTest(camera, animator))
           {

@@ -3,7 +3,7 @@ using UnityEngine;
 
 using App.Game.Flows;
 
-using SagoTouch;
+using CalterelTouch;
 
 namespace App.Game.Actions.Traps.Conditions
 {
