@@ -144,9 +144,9 @@ namespace App.Game.Cameras
       animation.Sample();
       this.InTransform.position = tracking.GetComponent<Transform>().position;
 
-      // normalizedTime is a 0 to 1 fraction; clip.length is set here, so the pose is the clip's
-      // end only when the length is at least 1 second.
-      state.normalizedTime = clip.length;
+      // normalizedTime is a 0 to 1 fraction, so 1 samples the clip's last pose for the camera exit
+      // point.
+      state.normalizedTime = 1.0f;
       animation.Sample();
       this.OutTransform.position = tracking.GetComponent<Transform>().position;
     }

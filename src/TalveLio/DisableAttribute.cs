@@ -6,8 +6,16 @@ namespace TalveLio
 	{
 		public delegate bool DisableCallback(Object obj);
 
+		/// <summary>
+		/// The callback is the type's static method of that name; without one, DefaultIsDisabled.
+		/// </summary>
 		public DisableAttribute(System.Type type, string callbackMethodName, int indent = 0, bool hide = false)
 		{
+			System.Reflection.MethodInfo method = type.GetMethod(callbackMethodName, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			IsDisabled = method != null ? (DisableCallback)System.Delegate.CreateDelegate(typeof(DisableCallback), method, false) : null;
+			IsDisabled = IsDisabled ?? DefaultIsDisabled;
+			Indent = indent;
+			HideWhenDisabled = hide;
 		}
 
 		/// <summary>

@@ -94,7 +94,7 @@ namespace App.Game.Actions.Hints
     {
       get
       {
-        return this.Player.State != PlayerState.None &&
+        return this.Player.State != PlayerState.Idle &&
                this.Player.State != PlayerState.Move &&
                this.Player.State != PlayerState.Drag;
       }

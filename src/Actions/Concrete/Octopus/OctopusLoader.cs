@@ -3,6 +3,7 @@ using App.Game.Actions.Sensors;
 using App.Game.Actions.Traps;
 using App.Game.Flows;
 using CalterelEngine;
+using UnityEngine;
 
 namespace App.Game.Actions.Concrete.Octopus
 {
