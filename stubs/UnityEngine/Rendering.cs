@@ -180,7 +180,10 @@ namespace UnityEngine
 			{
 				m_Vertices = (Vector3[])value.Clone();
 				var b = new Bounds(m_Vertices.Length > 0 ? m_Vertices[0] : Vector3.zero, Vector3.zero);
-				Array.ForEach(m_Vertices, b.Encapsulate);
+				foreach (Vector3 v in m_Vertices)
+				{
+					b.Encapsulate(v);
+				}
 				bounds = b;
 			}
 		}
