@@ -21,9 +21,9 @@ public class OceanSwimmerTween : MonoBehaviour {
 	void Update () {
 		var now = Time.time;
 		var elapsedTime = now - startTime;
-		// Past duration the eased value grows beyond 1, and Lerp clamps it, so the last frame
-		// lands exactly on target.
-		var t = easeInOutQuadratic (elapsedTime, 0, 1, duration);
+		// Past duration the eased curve falls back below 1, so the time is held at duration and
+		// the last frame lands exactly on target.
+		var t = easeInOutQuadratic (Mathf.Min (elapsedTime, duration), 0, 1, duration);
 		transform.position = Vector3.Lerp (sp, target, t);
 		if (elapsedTime >= duration) {
 			enabled = false;
