@@ -219,7 +219,7 @@ namespace Example
 
 		public static AnimationClip Track(Vector3 from, Vector3 to, float length)
 		{
-			var clip = new AnimationClip { name = "Track", legacy = true };
+			var clip = new AnimationClip { name = "Track" };
 			clip.SetCurve("", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0, from.x, length, to.x));
 			clip.SetCurve("", typeof(Transform), "localPosition.y", AnimationCurve.Linear(0, from.y, length, to.y));
 			clip.SetCurve("", typeof(Transform), "localPosition.z", AnimationCurve.Linear(0, from.z, length, to.z));

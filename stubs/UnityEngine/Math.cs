@@ -340,7 +340,5 @@ namespace UnityEngine
 		public static float value { get { return (float)s_Random.NextDouble(); } }
 
 		public static int Range(int min, int max) { return max > min ? s_Random.Next(min, max) : min; }
-
-		public static float Range(float min, float max) { return min + (max - min) * value; }
 	}
 }

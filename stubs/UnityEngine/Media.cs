@@ -108,8 +108,6 @@ namespace UnityEngine
 			m_Playing = true;
 			m_StartTime = Host.TimeNow;
 		}
-
-		public void Stop() { m_Playing = false; }
 	}
 
 	public struct Keyframe
@@ -158,7 +156,6 @@ namespace UnityEngine
 	{
 		internal readonly Dictionary<int, AnimationCurve> m_Curves = new Dictionary<int, AnimationCurve>();
 
-		public bool legacy { get; set; }
 		public float length { get; private set; }
 
 		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
@@ -204,8 +201,6 @@ namespace UnityEngine
 		}
 
 		public AnimationState this[string name] { get { return m_States[name]; } }
-
-		public bool isPlaying { get { return m_Clip != null && this[m_Clip.name].enabled; } }
 
 		public bool Play()
 		{

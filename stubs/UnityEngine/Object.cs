@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -34,8 +33,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
 		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID() { return m_Id; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
 
@@ -95,8 +92,6 @@ namespace UnityEngine
 			clone.SetActive(source.activeSelf);
 			return original is GameObject ? clone : map[original];
 		}
-
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
@@ -280,7 +275,7 @@ namespace UnityEngine
 	/// Position, rotation and scale relative to the parent; world values go through the whole
 	/// parent chain.
 	/// </summary>
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Vector3 m_LocalPosition;
 		internal Quaternion m_LocalRotation = Quaternion.identity;
@@ -293,7 +288,6 @@ namespace UnityEngine
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public int childCount { get { return m_Children.Count; } }
 		public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
 
 		public Vector3 position
@@ -374,10 +368,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-
-		public Transform GetChild(int index) { return m_Children[index]; }
-
-		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 	}
 
 	public class Behaviour : Component
@@ -398,7 +388,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
 	}
 
 	/// <summary>

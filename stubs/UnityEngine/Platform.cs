@@ -11,8 +11,6 @@ namespace UnityEngine
 	{
 		public static float time { get { return (float)Host.TimeNow; } }
 		public static float deltaTime { get { return Host.FrameTime; } }
-		public static float fixedDeltaTime { get { return Host.FrameTime; } }
-		public static int frameCount { get { return Host.FrameCount; } }
 	}
 
 	public enum KeyCode
