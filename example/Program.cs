@@ -76,7 +76,7 @@ namespace Example
 
 		/// <summary>
 		/// frame, player position, state and shown animator, camera position and state, each
-		/// action's state, music volumes, touch enabled, scene.
+		/// action's state, music volumes, home button, touch enabled, scene.
 		/// </summary>
 		public static string Status()
 		{
@@ -97,6 +97,7 @@ namespace Example
 					parts.Add(sensor.name + " " + sensor.State);
 				}
 				parts.Add(string.Format("music {0:F2}/{1:F2}", game.MusicController.Above.volume, game.MusicController.Below.volume));
+				parts.Add("home " + (game.HomeButton.GetComponent<MeshRenderer>().enabled ? "shown" : "hidden"));
 			}
 			parts.Add("touch " + (TouchDispatcher.Instance && TouchDispatcher.Instance.enabled ? "on" : "off"));
 			parts.Add("scene " + SceneManager.GetActiveScene().name);
