@@ -211,6 +211,8 @@ namespace Ocean.Tests
 			Assert.InRange((game.PlayerController.transform.position - iceCream).magnitude, 0.025f, 0.175f);
 			StepUntil(() => sensor.Flow.Current.HitAnimator.IsPlaying);
 			StepUntil(() => sensor.State == SensorState.Done);
+			trap.Idle();
+			Assert.Equal(SensorState.Hidden, sensor.State);
 		}
 
 		[Fact]

@@ -53,6 +53,18 @@ namespace Ocean.Tests
 		}
 
 		[Fact]
+		public void TurningThroughTheVerticalWhileSwimmingPlaysTheRoll()
+		{
+			GameController game = Leave();
+			Transform player = game.PlayerController.transform;
+			Tap(ScreenOf(game, player.position + new Vector3(3, 1.5f, 0)));
+			StepUntil(() => Shown(game).name == "Move");
+			Tap(ScreenOf(game, player.position + new Vector3(-0.8f, 3, 0)));
+			StepUntil(() => Shown(game).name == "Roll", 60);
+			StepUntil(() => Shown(game).name == "Move");
+		}
+
+		[Fact]
 		public void TheCameraStopsWhereTheViewWouldLeaveTheWorldBottom()
 		{
 			GameController game = Leave();
@@ -86,6 +98,12 @@ namespace Ocean.Tests
 			Assert.Equal(60 - Game.WidthInMeters, rock.DisplayPosition.x, 3);
 			rock.Position += new Vector3(1, 0, 0);
 			Assert.Equal(61 - Game.WidthInMeters, rock.transform.position.x, 3);
+			// A cloud drifting past the world's edge starts again at its beginning.
+			Wrap cloud = game.transform.Find("Environment/Clouds/Cloud").GetComponent<Wrap>();
+			cloud.Position = new Vector3(Game.WidthInMeters, 12, 5);
+			Host.Step();
+			Assert.Equal(0.005f, cloud.Position.x, 3);
+			Assert.Equal(0.005f, cloud.DisplayPosition.x, 3);
 		}
 
 		[Fact]
