@@ -87,6 +87,22 @@ namespace Ocean.Tests
 		}
 
 		[Fact]
+		public void AnOperatingSystemVersionOf15OrBelowMakesASlowDevice()
+		{
+			try
+			{
+				Environment.SetEnvironmentVariable("OS_VERSION", "15");
+				Assert.True(Game.IsSlowDevice);
+				Environment.SetEnvironmentVariable("OS_VERSION", "16");
+				Assert.False(Game.IsSlowDevice);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("OS_VERSION", null);
+			}
+		}
+
+		[Fact]
 		public void ARendererWithoutAMeshHasItsBoundsAtItsPosition()
 		{
 			Host.Reset();

@@ -200,7 +200,9 @@ namespace UnityEngine
 		static float Wrap360(float degrees)
 		{
 			degrees %= 360;
-			return degrees < 0 ? degrees + 360 : degrees;
+			degrees = degrees < 0 ? degrees + 360 : degrees;
+			// A tiny negative angle rounds up to 360 in float.
+			return degrees >= 360 ? 0 : degrees;
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)
