@@ -117,10 +117,11 @@ namespace Ocean.Tests
 			Host.Reset();
 			var go = new GameObject("Swimmer");
 			int calls = 0;
-			OceanSwimmerTween.TweenObj(go, () => calls++, new Vector3(4, 0, 0), 1);
+			// 0.99 s is not a whole number of frames, so the last frame passes the duration.
+			OceanSwimmerTween.TweenObj(go, () => calls++, new Vector3(4, 0, 0), 0.99f);
 			Host.Step(15);
-			// A quarter of the way through, the quadratic ease-in covers 2 * 0.25^2 of the way.
-			Assert.Equal(0.5f, go.transform.position.x, 2);
+			// A quarter second in, the quadratic ease-in covers 2 * (0.25 / 0.99)^2 of the way.
+			Assert.Equal(0.51f, go.transform.position.x, 2);
 			Host.Step(60);
 			Assert.Equal(new Vector3(4, 0, 0), go.transform.position);
 			Assert.Equal(1, calls);
