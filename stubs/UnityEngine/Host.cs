@@ -141,7 +141,7 @@ namespace UnityEngine
 		/// Calls the named method on the component's class, private ones too, and returns what it
 		/// returns; a class without it is skipped.
 		/// </summary>
-		internal static object Send(Component c, string name, object arg, bool hasArg)
+		internal static object Send(Component c, string name, object arg)
 		{
 			MethodInfo method = FindMethod(c.GetType(), name);
 			if (method == null)
@@ -165,7 +165,7 @@ namespace UnityEngine
 			{
 				if (c is MonoBehaviour && c.m_Awoken && !c.m_Destroyed)
 				{
-					Send(c, name, arg, true);
+					Send(c, name, arg);
 				}
 			}
 		}
@@ -177,7 +177,7 @@ namespace UnityEngine
 				var mb = c as MonoBehaviour;
 				if (mb != null && mb.m_Started && mb.m_EnableSent && !mb.m_Destroyed)
 				{
-					Send(mb, name, null, false);
+					Send(mb, name, null);
 				}
 			}
 		}
@@ -190,7 +190,7 @@ namespace UnityEngine
 				if (mb != null && !mb.m_Started && mb.m_EnableSent && !mb.m_Destroyed)
 				{
 					mb.m_Started = true;
-					var routine = Send(mb, "Start", null, false) as IEnumerator;
+					var routine = Send(mb, "Start", null) as IEnumerator;
 					if (routine != null)
 					{
 						StartCoroutine(mb, routine, null);
@@ -224,7 +224,7 @@ namespace UnityEngine
 					c.m_Awoken = true;
 					if (c is MonoBehaviour)
 					{
-						Send(c, "Awake", null, false);
+						Send(c, "Awake", null);
 					}
 				}
 			}
@@ -244,7 +244,7 @@ namespace UnityEngine
 				b.m_EnableSent = true;
 				if (b is MonoBehaviour)
 				{
-					Send(b, "OnEnable", null, false);
+					Send(b, "OnEnable", null);
 				}
 			}
 		}
@@ -256,7 +256,7 @@ namespace UnityEngine
 				b.m_EnableSent = false;
 				if (b is MonoBehaviour)
 				{
-					Send(b, "OnDisable", null, false);
+					Send(b, "OnDisable", null);
 				}
 			}
 		}
@@ -332,7 +332,7 @@ namespace UnityEngine
 			{
 				if (c is MonoBehaviour && c.m_Awoken)
 				{
-					Send(c, "OnDestroy", null, false);
+					Send(c, "OnDestroy", null);
 				}
 			}
 			foreach (Component c in list)

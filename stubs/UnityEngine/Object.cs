@@ -246,7 +246,7 @@ namespace UnityEngine
 			{
 				if (c is MonoBehaviour)
 				{
-					Host.Send(c, methodName, null, false);
+					Host.Send(c, methodName, null);
 				}
 			}
 		}
@@ -401,7 +401,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(string methodName)
 		{
-			return Host.StartCoroutine(this, (IEnumerator)Host.Send(this, methodName, null, false), methodName);
+			return Host.StartCoroutine(this, (IEnumerator)Host.Send(this, methodName, null), methodName);
 		}
 
 		public void StopCoroutine(string methodName) { Host.StopCoroutines(this, methodName); }
