@@ -129,11 +129,17 @@ namespace Ocean.Tests
 					GameController game = Leave();
 					MeshAnimator hit = House(game).Flow.Elements[0].HitAnimator;
 					Mesh frame = hit.Animation.Frames[0];
+					Mesh[] move = game.PlayerController.transform.Find("Rotate/Flip/Move").GetComponent<MeshAnimator>().Animation.Frames;
 					SwimTo(game, new Vector3(15.5f, 5, 0));
 					SwimTo(game, new Vector3(18.5f, 5, 0));
 					Host.Step(10);
 					Assert.False(hit.IsLoaded);
 					Assert.Equal(memory == null, frame);
+					// What the scene still holds survives: the creature's frames, and the house's
+					// elements load again and trap it once it is back in view.
+					Assert.All(move, mesh => Assert.True(mesh));
+					SwimTo(game, new Vector3(13.5f, 5, 0));
+					TapInto(game, House(game));
 				}
 				finally
 				{

@@ -556,11 +556,13 @@ namespace UnityEngine
 				return;
 			}
 			Type type = o.GetType();
-			if (type.IsPrimitive || type.IsEnum || (!type.IsValueType && !reached.Add(o)) || (!root && (o is GameObject || o is Component)))
+			// A component met through a field is left unmarked, so its own turn as a root still
+			// walks its fields; arrays of engine objects are walked item by item.
+			if (type.IsPrimitive || type.IsEnum || (!root && (o is GameObject || o is Component)) || (!type.IsValueType && !reached.Add(o)))
 			{
 				return;
 			}
-			if (type.Assembly == typeof(object).Assembly)
+			if (type.IsArray || type.Assembly == typeof(object).Assembly)
 			{
 				if (o is IEnumerable)
 				{
