@@ -77,21 +77,28 @@ namespace Ocean.Tests
 				OceanScene.Bake(gull);
 			});
 			var seagull = gull.GetComponent<SeagullController>();
-			Tap(ScreenOf(game, seagull.Flow.Next.transform.position));
-			Assert.Equal(SensorState.Hit, seagull.State);
-			StepUntil(() => seagull.State == SensorState.Idle);
-			Assert.Equal(0f, gull.transform.localEulerAngles.y);
-			Tap(ScreenOf(game, seagull.Flow.Next.transform.position));
-			StepUntil(() => seagull.State == SensorState.Done);
-			Assert.Equal(48, seagull.Flow.Current.HitAnimator.CurrentFrame);
-			Transform flying = gull.transform.Find("Flow/Element2/FlyingSeagull");
-			Host.Step();
-			Assert.Same(game.transform, flying.parent);
-			StepUntil(() => flying == null);
-			SwimTo(game, new Vector3(12.5f, 2.5f, 0));
-			SwimTo(game, new Vector3(9.5f, 2.5f, 0));
-			StepUntil(() => seagull.State == SensorState.Idle);
-			Assert.Equal(180f, gull.transform.localEulerAngles.y, 2);
+			MeshAnimator hit = Find<MeshAnimator>(gull, "Flow/Element2/Hit");
+			foreach (float facing in new[] { 0f, 180f })
+			{
+				Tap(ScreenOf(game, seagull.Flow.Next.transform.position));
+				Assert.Equal(SensorState.Hit, seagull.State);
+				StepUntil(() => seagull.State == SensorState.Idle);
+				Assert.Equal(facing, gull.transform.localEulerAngles.y, 2);
+				// Every round's second hit plays from its first frame to frame 48, where the
+				// flying copy takes over.
+				Tap(ScreenOf(game, seagull.Flow.Next.transform.position));
+				Assert.Equal(SensorState.Hit, seagull.State);
+				Assert.Equal(0, hit.CurrentFrame);
+				StepUntil(() => seagull.State == SensorState.Done);
+				Transform flying = gull.transform.Find("Flow/Element2/FlyingSeagull");
+				Host.Step();
+				Assert.Same(game.transform, flying.parent);
+				StepUntil(() => flying == null);
+				SwimTo(game, new Vector3(12.5f, 2.5f, 0));
+				SwimTo(game, new Vector3(9.5f, 2.5f, 0));
+				StepUntil(() => seagull.State == SensorState.Idle);
+			}
+			Assert.Equal(0f, gull.transform.localEulerAngles.y, 2);
 		}
 
 		[Fact]

@@ -95,7 +95,6 @@ namespace Ocean.Tests
 			trap.Trap();
 			StepUntil(() => trap.State != TrapState.Trapped);
 			Assert.Equal(TrapState.Done, trap.State);
-			Assert.True(trap.Flow.Current.HitAnimator.IsComplete);
 			Assert.Equal(PlayerState.Idle, game.PlayerController.State);
 			trap.Flow.Advance();
 			trap.Trap();

@@ -63,7 +63,7 @@ namespace CalterelEngine
 		}
 
 		/// <summary>
-		/// Shows the element and hides and stops the rest; a null element hides them all.
+		/// Shows the element and hides, stops and rewinds the rest; a null element hides them all.
 		/// </summary>
 		public void Activate(MeshSetElement element, Action<MeshSetElement> callback)
 		{
@@ -85,7 +85,8 @@ namespace CalterelEngine
 		}
 
 		/// <summary>
-		/// Hides and stops every element whose key starts with the given one; "" stops them all.
+		/// Hides, stops and rewinds every element whose key starts with the given one; "" stops
+		/// them all.
 		/// </summary>
 		public void Stop(string key)
 		{
@@ -103,7 +104,10 @@ namespace CalterelEngine
 			element.GetComponent<MeshRenderer>().enabled = false;
 			if (element.Animator != null)
 			{
+				// Rewound as well, so a controller's next Play starts from the first frame instead
+				// of where this stop cut it short.
 				element.Animator.Stop();
+				element.Animator.Jump(0);
 			}
 		}
 	}
