@@ -75,7 +75,7 @@ namespace App.Game {
 				};
 				// GL_RENDERER is the glGetString code for the renderer name; the query goes
 				// through Android Java, so the check depends on that platform.
-				var glClass = new AndroidJavaClass ("android.opengl.GLES10");
+				using var glClass = new AndroidJavaClass ("android.opengl.GLES10");
 				const int GL_RENDERER = 0x1F01;
 				string glRenderer = glClass.CallStatic<string> ("glGetString", GL_RENDERER);
 				foreach (var slowGlRenderer in slowGlRenderers) {

@@ -43,7 +43,7 @@ namespace App.Game {
         
         public void OnEnable() {
             // Registration runs only when a parent GameController exists; OnEnable can run before
-            // Awake of WrapController, which Add allows by creating the list.
+            // Awake of WrapController, which Add allows by creating the list and Awake keeps.
             if (GameController) {
                 GameController.WrapController.Add(this);
             }

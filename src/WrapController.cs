@@ -21,7 +21,8 @@ namespace App.Game {
             m_CameraController = GameController.CameraController;
             m_CameraTransform = m_CameraController.GetComponent<Transform>();
             
-            m_Items = new List<Wrap>();
+            // An item's OnEnable may already have added it, through Add.
+            m_Items = m_Items ?? new List<Wrap>();
         
             m_PlayerController = GameController.PlayerController;
             m_PlayerTransform = m_PlayerController.GetComponent<Transform>();

@@ -10,6 +10,7 @@ using App.Game.Actions.Traps.Conditions;
 using App.Game.Audio;
 using App.Game.Flows;
 using App.Game.Water;
+using App.Game.Environment;
 using CalterelEngine;
 using TalveLio;
 using App.Game.Actions.Traps;
@@ -279,10 +280,17 @@ namespace Ocean.Tests
 				hit.Animation.Audio.Clips[3] = new[] { clip };
 			});
 			Host.Step(120);
+			// A clip played without a transform plays at the world's origin and its source comes
+			// back all the same.
+			AudioSource source = game.AudioController.FindOrCreateSourceController().GetComponent<AudioSource>();
+			game.AudioController.Play(clip);
+			Assert.Null(source.transform.parent);
+			Host.Step(31);
+			Assert.Same(game.AudioController.transform, source.transform.parent);
 			Tap(Centre);
 			Transform hitTransform = House(game).Flow.Current.HitAnimator.transform;
 			StepUntil(() => House(game).Flow.Current.HitAnimator.CurrentFrame == 3);
-			AudioSource source = hitTransform.GetComponentInChildren<AudioSource>();
+			Assert.Same(source, hitTransform.GetComponentInChildren<AudioSource>());
 			Assert.Same(clip, source.clip);
 			Assert.True(source.isPlaying);
 			Assert.Same(hitTransform, source.transform.parent);
@@ -358,6 +366,14 @@ namespace Ocean.Tests
 			Assert.NotEqual(slope.x, plant.GetVector("slope").x);
 			Assert.True(sun.localEulerAngles.z > sunAngles.z);
 			Assert.NotEqual(sunScale, sun.localScale);
+			// Through a whole sway the slope stays between the plant's limits.
+			PlantController sway = game.transform.Find("Environment/Plant").GetComponent<PlantController>();
+			for (int i = 0; i < 360; i++)
+			{
+				Host.Step();
+				Assert.InRange(plant.GetVector("slope").x, sway.MinSlope.x, sway.MaxSlope.x);
+				Assert.InRange(plant.GetVector("slope").y, sway.MinSlope.y, sway.MaxSlope.y);
+			}
 		}
 
 		[Fact]

@@ -93,9 +93,16 @@ namespace Ocean.Tests
 		public void AWrapKeepsItsCopyOffsetAndShowsAtTheCopyNearestTheCamera()
 		{
 			Wrap rock = null;
-			GameController game = OceanScene.Load(root => rock = OceanScene.Node("Rock", root.Find("Environment"), new Vector3(60, 2, 0)).AddComponent<Wrap>());
+			WrapSpawner spawner = null;
+			GameController game = OceanScene.Load(root =>
+			{
+				rock = OceanScene.Node("Rock", root.Find("Environment"), new Vector3(60, 2, 0)).AddComponent<Wrap>();
+				spawner = root.gameObject.AddComponent<WrapSpawner>();
+			});
 			Host.Step(70);
 			Assert.Equal(60 - Game.WidthInMeters, rock.DisplayPosition.x, 3);
+			// An item that registered before the WrapController woke is wrapped too.
+			Assert.Equal(62 - Game.WidthInMeters, spawner.Spawned.DisplayPosition.x, 3);
 			rock.Position += new Vector3(1, 0, 0);
 			Assert.Equal(61 - Game.WidthInMeters, rock.transform.position.x, 3);
 			// A cloud drifting past the world's edge starts again at its beginning.
@@ -146,6 +153,19 @@ namespace Ocean.Tests
 					Environment.SetEnvironmentVariable("SYSTEM_MEMORY_MB", null);
 				}
 			}
+		}
+	}
+
+	/// <summary>
+	/// Adds a Wrap under the scene root from its Awake, which runs before the WrapController's.
+	/// </summary>
+	public class WrapSpawner : MonoBehaviour
+	{
+		public Wrap Spawned;
+
+		void Awake()
+		{
+			Spawned = OceanScene.Node("Shell", transform, new Vector3(62, 2, 0)).AddComponent<Wrap>();
 		}
 	}
 }

@@ -18,6 +18,8 @@ namespace App.Game.Audio
 			// volume and pan.
 			source.spatialBlend = 0.5f;
 			source.playOnAwake = false;
+			// Found while still under the AudioController, as Play may unparent the source.
+			m_GameController = this.GameController;
 		}
 
     public void Update()

@@ -45,12 +45,13 @@ namespace App.Game.Cameras {
 				return;
 			}
 			// Sampling time zero at full weight poses the object at the clip's start before any
-			// playback.
+			// playback; the state is disabled again so the clip does not start playing.
 			var state = animator [clip.name];
 			state.enabled = true;
 			state.weight = 1.0f;
 			state.normalizedTime = 0.0f;
 			animator.Sample ();
+			state.enabled = false;
 		}
 
 		public void Update () {

@@ -113,11 +113,10 @@ namespace App.Game.Environment {
 				radians.x += Speed.x * Mathf.Deg2Rad;
 				radians.y += Speed.y * Mathf.Deg2Rad;
 				Radians = radians;
-				// Slope runs from MinSlope to MinSlope plus twice the range, as sine swings from
-				// -1 to 1.
+				// Slope runs from MinSlope to MaxSlope, as sine swings from -1 to 1.
 				Material.SetVector ("slope", new Vector4 (
-                    MinSlope.x + ((MaxSlope.x - MinSlope.x) * Mathf.Sin (Radians.x)), 
-                    MinSlope.y + ((MaxSlope.y - MinSlope.y) * Mathf.Sin (Radians.y)), 
+                    MinSlope.x + ((MaxSlope.x - MinSlope.x) * (Mathf.Sin (Radians.x) + 1) * 0.5f), 
+                    MinSlope.y + ((MaxSlope.y - MinSlope.y) * (Mathf.Sin (Radians.y) + 1) * 0.5f), 
                     0, 
                     0));
 			}

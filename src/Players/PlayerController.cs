@@ -523,7 +523,7 @@ namespace App.Game.Players
         /// </summary>
         public void EmitBubblesAtWorldPosition(Vector3 position)
         {
-            var localPosition = gameObject.transform.localPosition;
+            var localPosition = m_BubbleTransform.localPosition;
             m_BubbleTransform.position = new Vector3(position.x, position.y, m_BubbleTransform.position.z);
             m_BubbleParticleSystem.Stop();
             m_BubbleParticleSystem.startColor = m_BubbleColorDefault;

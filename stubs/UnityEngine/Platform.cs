@@ -114,7 +114,7 @@ namespace UnityEngine
 		public static void Log(object message) { Console.Error.WriteLine(message); }
 	}
 
-	public class AndroidJavaClass
+	public class AndroidJavaClass : IDisposable
 	{
 		readonly string m_ClassName;
 
@@ -128,6 +128,8 @@ namespace UnityEngine
 			}
 			throw new NotSupportedException(m_ClassName + "." + methodName + " is not on this device stand-in");
 		}
+
+		public void Dispose() { }
 	}
 }
 

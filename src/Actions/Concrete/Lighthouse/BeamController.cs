@@ -47,7 +47,8 @@ namespace App.Game.Actions.Concrete.Lighthouse
 			}
 			if (doMove)
 			{
-				StopCoroutine("Fade");
+				// Fade is started from its IEnumerator, which a stop by name does not reach.
+				StopAllCoroutines();
 				// Fades from the current multiplier to 1 or 0 over 0.25 s.
 				StartCoroutine(Fade(m_Multiplier, m_State ? 1f : 0f, 0.25f));
 			}
@@ -73,6 +74,8 @@ namespace App.Game.Actions.Concrete.Lighthouse
 				elapsed += Time.deltaTime;
 				yield return null;
 			}
+			// The last step may fall short of the duration, so the fade ends on its target.
+			m_Multiplier = to;
 		}
 	}
 }
