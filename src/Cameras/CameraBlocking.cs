@@ -145,9 +145,10 @@ namespace App.Game.Cameras
       this.InTransform.position = tracking.GetComponent<Transform>().position;
 
       // normalizedTime is a 0 to 1 fraction, so 1 samples the clip's last pose for the camera exit
-      // point.
+      // point; the state is disabled again so the clip is only posed, not played.
       state.normalizedTime = 1.0f;
       animation.Sample();
+      state.enabled = false;
       this.OutTransform.position = tracking.GetComponent<Transform>().position;
     }
   }
