@@ -6,25 +6,24 @@ using UnityEngine;
 /// </summary>
 public class OceanSwimmerTween : MonoBehaviour {
 
-	Vector3 sp;
+	Vector3 startPosition;
 	public Vector3 target;
 	float startTime;
 	public float duration;
 	public System.Action completionDelegate;
 
 	void OnEnable () {
-		sp = transform.position;
+		startPosition = transform.position;
 		startTime = Time.time;
 
 	}
 	
 	void Update () {
-		var now = Time.time;
-		var elapsedTime = now - startTime;
+		var elapsedTime = Time.time - startTime;
 		// Past duration the eased curve falls back below 1, so the time is held at duration and
 		// the last frame lands exactly on target.
 		var t = easeInOutQuadratic (Mathf.Min (elapsedTime, duration), 0, 1, duration);
-		transform.position = Vector3.Lerp (sp, target, t);
+		transform.position = Vector3.Lerp (startPosition, target, t);
 		if (elapsedTime >= duration) {
 			enabled = false;
 			if(completionDelegate != null)

@@ -17,10 +17,10 @@ namespace App.Game.Actions
 		public virtual void OnMeshAnimatorFrame(MeshAnimator animator)
 		{
 			// Passes frame events on to an IMeshAnimatorDelegate on the animator's own object.
-			var d = animator.GetComponent(typeof(IMeshAnimatorDelegate));
-			if (d != null)
+			var animatorDelegate = animator.GetComponent(typeof(IMeshAnimatorDelegate));
+			if (animatorDelegate != null)
 			{
-				((IMeshAnimatorDelegate)d).OnMeshAnimatorFrame(animator);
+				((IMeshAnimatorDelegate)animatorDelegate).OnMeshAnimatorFrame(animator);
 			}
 		}
 

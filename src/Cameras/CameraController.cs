@@ -153,8 +153,7 @@ namespace App.Game.Cameras {
 				}
 			} else if (State == CameraState.Player) {
 				Vector3 position = GetComponent<Transform> ().position;
-				Bounds bounds;
-				bounds = new Bounds ();
+				Bounds bounds = new Bounds ();
 				// Screen corners are projected at the scene plane z = 0 to measure how much world
 				// the camera shows there.
 				bounds.min = GetComponent<Camera> ().ScreenToWorldPoint (new Vector3 (0, 0, -position.z));
@@ -195,16 +194,15 @@ namespace App.Game.Cameras {
 					var playerCenterScreenMin = (Vector2)GetComponent<Camera> ().WorldToScreenPoint (new Vector3 (playerBounds.center.x, playerBounds.min.y, playerBounds.center.z));
 					var playerCenterScreenPosition = (Vector2)GetComponent<Camera> ().WorldToScreenPoint (PlayerController.PositionTarget);
 					var screenCenterPosition = (Vector2)GetComponent<Camera> ().WorldToScreenPoint (new Vector3 (GetComponent<Camera> ().transform.position.x, GetComponent<Camera> ().transform.position.y, playerBounds.center.z));
-					var foo = playerCenterScreenMax - screenCenterPosition;
-					var bar = playerCenterScreenMin - screenCenterPosition;
-					var foobar = playerCenterScreenPosition - screenCenterPosition;
-					viewExtremeEase = (foo.magnitude > viewExtremeEase.magnitude ? foo : viewExtremeEase);
-					viewExtremeEase = (bar.magnitude > viewExtremeEase.magnitude ? bar : viewExtremeEase);
-					viewExtremeEase = (foobar.magnitude > viewExtremeEase.magnitude ? foobar : viewExtremeEase);
-					float viewWeight = 1;
+					var playerTopOffset = playerCenterScreenMax - screenCenterPosition;
+					var playerBottomOffset = playerCenterScreenMin - screenCenterPosition;
+					var playerTargetOffset = playerCenterScreenPosition - screenCenterPosition;
+					viewExtremeEase = (playerTopOffset.magnitude > viewExtremeEase.magnitude ? playerTopOffset : viewExtremeEase);
+					viewExtremeEase = (playerBottomOffset.magnitude > viewExtremeEase.magnitude ? playerBottomOffset : viewExtremeEase);
+					viewExtremeEase = (playerTargetOffset.magnitude > viewExtremeEase.magnitude ? playerTargetOffset : viewExtremeEase);
 					var max = Screen.height * 0.5f;
 					var min = Screen.height * 0.125f;
-					viewWeight = Mathf.Clamp ((viewExtremeEase.magnitude - min) / (max - min), 0, 1);
+					float viewWeight = Mathf.Clamp ((viewExtremeEase.magnitude - min) / (max - min), 0, 1);
 					float chaseMin = Game.WaterSurfaceInMeters - 2.4f;
 					// Vertical chase also grows from 0 to 1 as the camera rises from 2.4 m to 0.4
 					// m below the surface.

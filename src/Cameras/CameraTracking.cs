@@ -36,21 +36,21 @@ namespace App.Game.Cameras {
 		// MonoBehaviour
 
 		public void Awake () {
-			var animator = GetComponent<Animation> ();
-			if (animator == null) {
+			var animation = GetComponent<Animation> ();
+			if (animation == null) {
 				return;
 			}
-			var clip = animator.clip;
+			var clip = animation.clip;
 			if (clip == null || clip.length == 0) {
 				return;
 			}
 			// Sampling time zero at full weight poses the object at the clip's start before any
 			// playback; the state is disabled again so the clip does not start playing.
-			var state = animator [clip.name];
+			var state = animation [clip.name];
 			state.enabled = true;
 			state.weight = 1.0f;
 			state.normalizedTime = 0.0f;
-			animator.Sample ();
+			animation.Sample ();
 			state.enabled = false;
 		}
 

@@ -68,17 +68,17 @@ namespace App.Game.Music
 
             // The crossfade band is the one metre below the surface: at surface-0.5 each source
             // plays at half volume.
-            float hi = Game.WaterSurfaceInMeters - 1f;
-            float lo = Game.WaterSurfaceInMeters;
+            float bandBottom = Game.WaterSurfaceInMeters - 1f;
+            float bandTop = Game.WaterSurfaceInMeters;
 
             AudioSource above = Above;
             AudioSource below = Below;
 
             // The two volumes always sum to m_Gain, so the overall level stays constant through
             // the crossfade.
-            above.volume = Mathf.Clamp((cameraPosition.y - hi) / (lo - hi), 0f, 1f);
+            above.volume = Mathf.Clamp((cameraPosition.y - bandBottom) / (bandTop - bandBottom), 0f, 1f);
             above.volume *= m_Gain;
-            below.volume = 1f - Mathf.Clamp((cameraPosition.y - hi) / (lo - hi), 0f, 1f);
+            below.volume = 1f - Mathf.Clamp((cameraPosition.y - bandBottom) / (bandTop - bandBottom), 0f, 1f);
             below.volume *= m_Gain;
         }
     }

@@ -10,10 +10,9 @@ namespace App.Game.Actions.Concrete.Octopus
 		{
 			base.Idle();
 			// Arms are searched under the body's parent, not under the body itself.
-			var ac = GetComponent<Transform>().parent;
-			foreach (var c in ac.GetComponentsInChildren<ArmController>())
+			foreach (var arm in GetComponent<Transform>().parent.GetComponentsInChildren<ArmController>())
 			{
-				c.Hide();
+				arm.Hide();
 			}
 		}
 
@@ -22,10 +21,9 @@ namespace App.Game.Actions.Concrete.Octopus
 			// At frame 116 of the current hit animation every arm appears; Idle hides them again.
 			if (Flow.Current != null && animator == Flow.Current.HitAnimator && animator.CurrentFrame == 116)
 			{
-				var ac = GetComponent<Transform>().parent;
-				foreach (var c in ac.GetComponentsInChildren<ArmController>())
+				foreach (var arm in GetComponent<Transform>().parent.GetComponentsInChildren<ArmController>())
 				{
-					c.Appear();
+					arm.Appear();
 				}
 			}
 			base.OnMeshAnimatorFrame(animator);

@@ -48,7 +48,7 @@ namespace App.Game.Actions.Traps.Conditions
 
       if (trap.State == TrapState.Done)
       {
-        FlowElement now = trap.Flow.Current;
+        FlowElement current = trap.Flow.Current;
         FlowElement next = trap.Flow.Next;
 
         if (next != null)
@@ -57,7 +57,7 @@ namespace App.Game.Actions.Traps.Conditions
           {
             // Advances only when there is no current element or a tap was recorded since the last
             // advance; the flag is cleared so one tap moves one element.
-            if (now == null || m_ShouldAdvanceFlow)
+            if (current == null || m_ShouldAdvanceFlow)
             {
               m_ShouldAdvanceFlow = false;
               trap.Flow.Advance();
@@ -68,7 +68,7 @@ namespace App.Game.Actions.Traps.Conditions
         }
         else
         {
-          if (now == null || (!now.IsColliding && !now.IsTouching))
+          if (current == null || (!current.IsColliding && !current.IsTouching))
           {
             trap.Idle();
             return true;
