@@ -123,16 +123,13 @@ namespace App.Game {
 			if (collider == null) {
 				return false;
 			}
-            Bounds bounds1 = collider.bounds;
-			Vector3 offset = bounds1.center - camera.GetComponent<Transform> ().position;
+            Bounds bounds = collider.bounds;
+			Vector3 offset = bounds.center - camera.GetComponent<Transform> ().position;
 			float range = offset.magnitude;
-            Bounds bounds2 = collider.bounds;
-            Vector3 center = bounds2.center;
-            Vector3 position2 = camera.GetComponent<Transform>().position;
             // The screen ray is cast toward the collider's depth and reaches at most as far as the
             // camera is from the bounds centre.
-            Vector3 viewportPoint = new Vector3(position.x, position.y, center.z - position2.z);
-			Ray ray = camera.ScreenPointToRay (viewportPoint);
+            Vector3 screenPoint = new Vector3(position.x, position.y, offset.z);
+			Ray ray = camera.ScreenPointToRay (screenPoint);
 			RaycastHit hit = new RaycastHit ();
 			return collider.Raycast (ray, out hit, range);
 		}
@@ -151,11 +148,11 @@ namespace App.Game {
 		}
 
 		public static float MetersToPixels (float meters) {
-			return (float)(meters * Game.MetersToPixelsRatio);
+			return meters * Game.MetersToPixelsRatio;
 		}
 
 		public static float PixelsToMeters (float pixels) {
-			return (float)(pixels * Game.PixelsToMetersRatio);
+			return pixels * Game.PixelsToMetersRatio;
 		}
 	}
 }

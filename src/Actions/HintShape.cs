@@ -65,7 +65,6 @@ namespace App.Game.Actions
       float pulseScaleRadians = 0.0f;
       float pulseScaleSpeed = 5.0f;
 
-      float rotation = 0.0f;
       float pulseScale = 0.0f;
       float targetBaseScale = 0.0f;
       float baseScale = 0.0f;
@@ -112,8 +111,7 @@ namespace App.Game.Actions
         rotationDegrees += rotationSpeed;
         rotationDegrees %= 360.0f;
        
-        rotation = rotationDegrees;
-        localEulerAngles = new Vector3(0.0f, 0.0f, rotation);
+        localEulerAngles = new Vector3(0.0f, 0.0f, rotationDegrees);
         // Transform values are written only on change to avoid needless updates.
         if (transform.localEulerAngles != localEulerAngles)
         {

@@ -25,7 +25,6 @@ namespace App.Game.Actions.Hints
       GameController gameController;
       TrapController trapController;
       PortalController portalController;
-      PlayerController playerController;
       
       gameController = this.GetComponentInParent<GameController>();
       if (gameController)

@@ -126,14 +126,8 @@ namespace App.Game.Actions.Traps
 				return;
 			}
 			
-			MeshSetElement element = null;
-
-			// element is always null here, so this always looks up "Idle" first and falls back to
-			// "Poster" when Idle is missing or unloaded.
-			if (element == null || element.Animator == null || !element.Animator.IsLoaded)
-			{
-				element = MeshSet.Find("Idle");
-			}
+			// Looks up "Idle" first and falls back to "Poster" when Idle is missing or unloaded.
+			MeshSetElement element = MeshSet.Find("Idle");
 			
 			if (element == null || element.Animator == null || !element.Animator.IsLoaded)
 			{

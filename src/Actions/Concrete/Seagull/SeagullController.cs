@@ -79,8 +79,7 @@ namespace App.Game.Actions.Concrete.Seagull
 
     public void CreateFlyingSeagull()
     {
-      MeshAnimator animator = m_DoneAnimator2;
-      GameObject original = animator.gameObject;
+      GameObject original = m_DoneAnimator2.gameObject;
       // Cloned from the second done animator and given the same parent and position so the swap is
       // seamless.
       GameObject gameObject = GameObject.Instantiate(original) as GameObject;
@@ -88,8 +87,8 @@ namespace App.Game.Actions.Concrete.Seagull
       gameObject.GetComponent<Transform>().parent = original.GetComponent<Transform>().parent;
       gameObject.GetComponent<Transform>().localPosition = original.GetComponent<Transform>().localPosition;
       
-      MeshAnimator animator2 = gameObject.GetComponent<MeshAnimator>();
-      animator2.Animation = animator.Animation;
+      MeshAnimator animator = gameObject.GetComponent<MeshAnimator>();
+      animator.Animation = m_DoneAnimator2.Animation;
 
       FlyingSeagullController flying = gameObject.AddComponent<FlyingSeagullController>();
       // A y angle over 90 degrees means the seagull faces the other way, so the copy flies toward

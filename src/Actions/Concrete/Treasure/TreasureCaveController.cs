@@ -54,7 +54,6 @@ namespace App.Game.Actions.Concrete.Treasure
 
       m_Renderer.enabled = true;
       m_Current.a = m_Target.a = 1.0f;
-      m_Target.a = 1.0f;
       m_Material.SetColor("_Color", m_Current);
     }
 
