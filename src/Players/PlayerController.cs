@@ -457,7 +457,7 @@ namespace App.Game.Players
             // While swimming fully, a heading that crosses vertical, with a change in the sign of
             // x, is shown as a roll. The roll target toggles between 0 and 1 so each crossing
             // plays the roll the other way.
-            if (m_CurrentAnimator == m_MoveAnimator && Approximately(Mathf.Abs(m_DirectionCurrent), 1) && (int)Mathf.Sign(m_RotationCurrent.x) != (int)rotationDirection) {
+            if (m_CurrentAnimator == m_MoveAnimator && Approximately(Mathf.Abs(m_DirectionCurrent), 1) && Mathf.Sign(m_RotationCurrent.x) != rotationDirection) {
                 m_RollTarget = m_RollTarget > 0 ? 0 : 1;
                 SetCurrentAnimator(m_RollAnimator);
             }
