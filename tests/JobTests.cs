@@ -27,7 +27,7 @@ using static Ocean.Tests.Scene;
 namespace Ocean.Tests
 {
 	/// <summary>
-	/// One test a job of JOBS.md, through the example's scene and frames.
+	/// One test for each thing the scene does, through the example's scene and frames.
 	/// </summary>
 	public class JobTests
 	{
